@@ -1,0 +1,28 @@
+using System;
+using UnityEngine;
+
+public class StackingIndicator : BaseStep
+{
+    [Serializable]
+    public class IndicatorCollection
+    {
+        public BaseIndicator[] indicators;
+    }
+
+    public IndicatorCollection[] indicatorStack;
+
+    protected override void UpdateSetStates()
+    {
+        foreach (var indicatorCollection in indicatorStack)
+        {
+            foreach (var indicator in indicatorCollection.indicators)
+            {
+                indicator.SetState(false, false);
+            }
+        }
+        foreach (var indicator in indicatorStack[state].indicators)
+        {
+            indicator.SetState(true, false);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public class LootablePanelBehavior : RefreshableLootBehavior
+{
+    public LootablePanelBehavior() : base(PropPrototypeId.LootablePanel)
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class OxyRackBehavior : RefreshableLootBehavior
+{
+    public OxyRackBehavior() : base(PropPrototypeId.OxyRack)
+    {
+    }
+}

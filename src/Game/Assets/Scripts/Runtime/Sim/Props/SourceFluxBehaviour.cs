@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.Serialization;
+
+public class SourceFluxBehaviour : PropBehaviour
+{
+
+    public SourceFluxBehaviour() : base(PropPrototypeId.SourceFlux)
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.Serialization;
+
+public class SourceMatterBehaviour : PropBehaviour
+{
+
+    public SourceMatterBehaviour() : base(PropPrototypeId.SourceMatter)
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.Serialization;
+
+public class SourceSparkBehaviour : PropBehaviour
+{
+
+    public SourceSparkBehaviour() : base(PropPrototypeId.SourceSpark)
+    {
+
+    }
+}

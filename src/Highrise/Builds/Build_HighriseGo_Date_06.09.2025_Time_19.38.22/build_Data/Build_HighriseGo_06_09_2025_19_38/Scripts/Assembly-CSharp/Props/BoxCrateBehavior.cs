@@ -1,0 +1,5 @@
+public class BoxCrateBehavior : OpenableBehavior {
+	public BoxCrateBehavior()
+		: base(PropPrototypeId.BoxCrate) {
+	}
+}

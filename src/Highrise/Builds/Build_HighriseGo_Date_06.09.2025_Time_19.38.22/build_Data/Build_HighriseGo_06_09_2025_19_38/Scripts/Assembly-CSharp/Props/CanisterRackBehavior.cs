@@ -1,0 +1,5 @@
+public class CanisterRackBehavior : RefreshableLootBehavior {
+	public CanisterRackBehavior()
+		: base(PropPrototypeId.CanisterRack) {
+	}
+}

@@ -1,0 +1,5 @@
+public class CollectableComponentBehavior : CollectableItemBehavior {
+	public CollectableComponentBehavior()
+		: base(PropPrototypeId.CollectableComponent) {
+	}
+}

@@ -1,0 +1,5 @@
+public class CollectableGreenSlateBehavior : CollectableItemBehavior {
+	public CollectableGreenSlateBehavior()
+		: base(PropPrototypeId.CollectableGreenSlate) {
+	}
+}

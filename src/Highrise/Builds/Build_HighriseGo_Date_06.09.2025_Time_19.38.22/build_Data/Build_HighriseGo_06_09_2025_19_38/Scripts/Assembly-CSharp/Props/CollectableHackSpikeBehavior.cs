@@ -1,0 +1,5 @@
+public class CollectableHackSpikeBehavior : CollectableItemBehavior {
+	public CollectableHackSpikeBehavior()
+		: base(PropPrototypeId.CollectableHackSpike) {
+	}
+}

@@ -1,0 +1,5 @@
+public class CollectableOverrideModuleBehavior : CollectableItemBehavior {
+	public CollectableOverrideModuleBehavior()
+		: base(PropPrototypeId.CollectableOverrideModule) {
+	}
+}

@@ -1,0 +1,5 @@
+public class CollectablePlasmaCellBehavior : CollectableItemBehavior {
+	public CollectablePlasmaCellBehavior()
+		: base(PropPrototypeId.CollectablePlasmaCell) {
+	}
+}

@@ -1,0 +1,5 @@
+public class CollectablePowerCellBehavior : CollectableItemBehavior {
+	public CollectablePowerCellBehavior()
+		: base(PropPrototypeId.CollectablePowerCell) {
+	}
+}

@@ -1,0 +1,5 @@
+public class CollectableStructBehavior : CollectableItemBehavior {
+	public CollectableStructBehavior()
+		: base(PropPrototypeId.CollectableStruct) {
+	}
+}

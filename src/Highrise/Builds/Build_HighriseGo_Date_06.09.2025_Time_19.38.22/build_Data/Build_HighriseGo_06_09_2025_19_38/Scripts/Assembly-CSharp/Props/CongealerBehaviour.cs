@@ -1,0 +1,28 @@
+using UnityEngine.UIElements;
+
+public class CongealerBehaviour : PropBehaviour, IAmMovable, TooltipProvider {
+	public CongealerBehaviour()
+		: base(PropPrototypeId.Congealer) {
+	}
+
+	public PropHandle GetHandle() {
+		return propHandle;
+	}
+
+	public override TooltipElement createTooltip() {
+		TooltipElement tooltipElement = base.createTooltip();
+		this.addActiveStatusTooltip(tooltipElement);
+		this.addFluidOnlyNeedTooltip(tooltipElement);
+		return tooltipElement;
+	}
+
+	public unsafe override void updateTooltip(TooltipElement tooltip) {
+		base.updateTooltip(tooltip);
+		this.updateFluidOnlyNeedTooltip(tooltip);
+		World world = SystemHolder.instance.world;
+		Prop* prop = tryGetProp();
+		Node* node = world.get(prop->getNode(0));
+		tooltip.Q<StatusElement>("satisfied").status = (node->satisfied ? "Active" : "Inactive");
+		tooltip.Q<StatusElement>("satisfied").SetCorrectness(node->satisfied);
+	}
+}

@@ -1,0 +1,55 @@
+using UnityEngine;
+
+public abstract class DoorBehaviour : PropBehaviour {
+	public BaseIndicator doorAnimIndicator;
+
+	protected bool lastOpen;
+
+	public bool needsItem;
+
+	public bool needsFluid;
+
+	protected DoorBehaviour(PropPrototypeId propPrototypeId)
+		: base(propPrototypeId) {
+	}
+
+	public unsafe override void resetVisualisation() {
+		base.resetVisualisation();
+		if ((ulong)SystemHolder.instance.world.tryGet(propHandle, this.PropPrototypeId) != 0L) {
+			lastOpen = ShouldBeOpen();
+			doorAnimIndicator.Init(lastOpen);
+		}
+	}
+
+	public unsafe override void Update() {
+		if ((ulong)SystemHolder.instance.world.tryGet(propHandle, this.PropPrototypeId) == 0L) {
+			return;
+		}
+		bool shouldBeOpen = ShouldBeOpen();
+		if (shouldBeOpen != lastOpen) {
+			lastOpen = shouldBeOpen;
+			doorAnimIndicator.SetState(lastOpen, false);
+		}
+	}
+
+	private unsafe bool ShouldBeOpen() {
+		Prop* prop = SystemHolder.instance.world.tryGet(propHandle, this.PropPrototypeId);
+		if ((ulong)prop == 0L) {
+			return false;
+		}
+		bool fluidSatisfied = false;
+		bool upgraded = false;
+		if (needsFluid) {
+			for (int i = 0; i < prop->nodeCount; i++) {
+				NodeHandle node = prop->getNode(i);
+				if (SystemHolder.instance.world.get(node)->satisfied) {
+					fluidSatisfied = true;
+				}
+			}
+		}
+		if (needsItem) {
+			upgraded = prop->getUpgraded(0);
+		}
+		return (needsItem && upgraded) || (needsFluid && fluidSatisfied);
+	}
+}

@@ -1,0 +1,5 @@
+public class DoorDoubleBehaviour : InputDoorBehaviour {
+	public DoorDoubleBehaviour()
+		: base(PropPrototypeId.DoorDouble) {
+	}
+}

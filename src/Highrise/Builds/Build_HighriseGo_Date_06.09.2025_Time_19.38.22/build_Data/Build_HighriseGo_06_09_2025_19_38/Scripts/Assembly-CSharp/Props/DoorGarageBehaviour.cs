@@ -1,0 +1,5 @@
+public class DoorGarageBehaviour : InputDoorBehaviour {
+	public DoorGarageBehaviour()
+		: base(PropPrototypeId.DoorGarage) {
+	}
+}

@@ -1,0 +1,7 @@
+public class DoorGarageItemBehaviour : DoorBehaviour {
+	public ItemSocket openSocket;
+
+	public DoorGarageItemBehaviour()
+		: base(PropPrototypeId.DoorGarageItem) {
+	}
+}

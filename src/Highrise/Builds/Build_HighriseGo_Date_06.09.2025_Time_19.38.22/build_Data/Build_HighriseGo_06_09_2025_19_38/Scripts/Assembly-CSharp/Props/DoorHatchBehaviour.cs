@@ -1,0 +1,7 @@
+public class DoorHatchBehaviour : DoorBehaviour {
+	public ItemSocket openSocket;
+
+	public DoorHatchBehaviour()
+		: base(PropPrototypeId.DoorHatch) {
+	}
+}

@@ -1,0 +1,7 @@
+public class DoorMaintBehaviour : DoorBehaviour {
+	public ItemSocket openSocket;
+
+	public DoorMaintBehaviour()
+		: base(PropPrototypeId.DoorMaint) {
+	}
+}

@@ -1,0 +1,5 @@
+public class DoorSingleBehaviour : InputDoorBehaviour {
+	public DoorSingleBehaviour()
+		: base(PropPrototypeId.DoorSingle) {
+	}
+}

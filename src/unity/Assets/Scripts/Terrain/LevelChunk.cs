@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class LevelChunk : MonoBehaviour
+{
+    void Awake()
+    {
+        Destroy(GetComponent<Collider>());
+        Destroy(this);
+    }
+}
