@@ -82,3 +82,67 @@ public static class SystemInit
         PropPrototypes.instance = new PropPrototypes();
     }
 }
+
+public static class Utils
+{
+    public static readonly Vector3 INVALID_VECTOR3 = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+
+    public class PlacementInfo
+    {
+        public bool valid;
+        public Vector3 position;
+        public Vector3 normal;
+    }
+
+    // Where the player's view ray meets, within range, a surface that accepts placed things.
+    public static PlacementInfo GetAttachSurfaceAtCursor(float range)
+    {
+        FirstPersonController player = SystemHolder.instance.playerObject;
+        PlacementInfo info = new PlacementInfo();
+        if (player.raycastHitsCount == 0 || player.raycastHits[0].distance > range)
+        {
+            return info;
+        }
+        RaycastHit hit = player.raycastHits[0];
+        PlacementTargetProvider provider = hit.collider.GetComponent<PlacementTargetProvider>();
+        if (provider != null)
+        {
+            info.valid = true;
+            info.position = provider.GetPlacementPosition(hit.point);
+            info.normal = hit.normal;
+        }
+        return info;
+    }
+
+    // The PropBehaviour that owns a transform, as T, or null.
+    public static T getPropBehaviour<T>(Transform transform) where T : class
+    {
+        return transform.GetComponentInParent<PropBehaviour>() as T;
+    }
+
+    public static Vector3 alignObjectToSurface(Vector3 normal)
+    {
+        return Quaternion.FromToRotation(Vector3.up, normal).eulerAngles;
+    }
+
+    public static string formatSecondsAsTime(ulong seconds)
+    {
+        return seconds / 60 + ":" + (seconds % 60).ToString("00");
+    }
+}
+
+public class Array2D<T>
+{
+    public T[] data;
+    public int width, height;
+
+    public Array2D(int width, int height)
+    {
+        this.width = width;
+        this.height = height;
+        data = new T[width * height];
+    }
+
+    public T get(int x, int y) => data[y * width + x];
+    public void set(int x, int y, T value) => data[y * width + x] = value;
+}

@@ -18,6 +18,11 @@ public class LevelGenerator : MonoBehaviour
         public Vec3f eulerRotation;
     }
 
+    void Start()
+    {
+        PlaceSectors();
+    }
+
     public unsafe void PlaceSectors()
     {
         Debug.Log("LevelGenerator::Start");

@@ -86,3 +86,8 @@ public class TeleportPadBehavior : PropBehaviour, IInteractable
         satisfied = SystemHolder.instance.world.get(prop->getNode((int)TeleportPadNodeIdx.Output))->satisfied;
     }
 }
+
+public enum TeleportPadNodeIdx
+{
+    Output,
+}

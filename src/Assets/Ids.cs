@@ -1,0 +1,125 @@
+// The ids of the prototypes and enums that the sim and the props share.
+public enum PropPrototypeId : byte
+{
+    None,
+    IntermediatePipeSphere,
+    Recycler,
+    Congealer,
+    Loom,
+    BioVat,
+    Cauldron,
+    Refinery,
+    Reducer,
+    NanitePress,
+    SourceSpark,
+    SourceFlux,
+    SourceMatter,
+    SourceAether,
+    TeleportPad,
+    DoorSingle,
+    DoorDouble,
+    DoorDoubleTwinInput,
+    DoorGarage,
+    EndGoalSink,
+    PipePassThrough,
+    Platform,
+    VendingMachine,
+    MachineMaker,
+    ToolRack,
+    CanisterRack,
+    OverheadLocker,
+    OxyRack,
+    LootablePanel,
+    DoorSingleItem,
+    DoorGarageItem,
+    DoorMaint,
+    BoxCrate,
+    Locker,
+    DoorHatch,
+    SourceMulti,
+    SourceSmall,
+    CollectableGreenSlate,
+    CollectablePowerCell,
+    CollectableGeneric,
+    CollectableOverrideModule,
+    CollectableHackSpike,
+    CollectableComponent,
+    CollectableStruct,
+    CollectablePlasmaCell,
+    JunkObject,
+    PlaceableLamp,
+    SubstrateMaker,
+    LifeSupport,
+    ResearchNode,
+    Consolidator,
+}
+
+public enum FluidPrototypeId : byte
+{
+    None,
+    Spark,
+    Flux,
+    Matter,
+    Aether,
+    Endo,
+    Exo,
+    Sludge,
+    Chunks,
+    Filament,
+    Gel,
+    Nanites,
+    FixFoam,
+}
+
+public enum InventoryItemPrototypeId : byte
+{
+    None,
+    Null = None,
+    Recycler,
+    Congealer,
+    Loom,
+    BioVat,
+    Cauldron,
+    Refinery,
+    Reducer,
+    NanitePress,
+    EndGoalSink,
+    VendingMachine,
+    Consolidator,
+    LightUnit,
+    PowerCell,
+    PlasmaCell,
+    HackSpike,
+    OverrideModule,
+    GreenSlate,
+    Substrate,
+    Scrap,
+    Obtainium,
+    DisintegratorCharge,
+}
+
+public enum ConnectionPointType : byte
+{
+    Input,
+    Output,
+    IntermediateConnection,
+    BucketInput,
+    BucketOutput,
+}
+
+public enum PipeType : byte
+{
+    Normal,
+    Small,
+}
+
+public enum ResearchId : byte
+{
+    Base,
+    Pipes,
+    DisintegrationTool,
+    Lights,
+    MachineMoving,
+    Itemization,
+    Platforms,
+}

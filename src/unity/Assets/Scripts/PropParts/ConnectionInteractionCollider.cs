@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ConnectionInteractionCollider : MonoBehaviour
+{
+    public ConnectionPointBody GetConnectionPoint() {
+        return GetComponentInParent<ConnectionPointBody>();
+    }
+}

@@ -1,0 +1,12 @@
+public enum Direction
+{
+    North,
+    East,
+    South,
+    West,
+}
+
+public enum LevelConnectionType
+{
+    Corridor,
+}
