@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using UnityEngine;
+using UnityEngine.UIElements;
+using Object = UnityEngine.Object;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -37,9 +39,62 @@ public static unsafe class Game
         tick(2);
     }
 
+    // Starts with a research node for each of research, its substrate slot filled, far from the player.
+    public static void startWith(ResearchId[] research, Action scene = null)
+    {
+        start(() =>
+        {
+            for (int i = 0; i < research.Length; i++)
+            {
+                place<ResearchNodeBehaviour>("ResearchNode", new Vector3(-30, 0, -30 + 3 * i)).editorOnly_startingResearchId = research[i];
+            }
+            scene?.Invoke();
+        });
+        World world = SystemHolder.instance.world;
+        for (int i = 0; i < world.props.slabs.size; i++)
+        {
+            if (world.props.slabs.get(i)->prototypeId == PropPrototypeId.ResearchNode)
+            {
+                world.props.slabs.get(i)->setUpgraded(0, true);
+            }
+        }
+        tick();
+    }
+
+    // Puts the player's eyes 2 m in front (+z) of target, looking at it.
+    public static void aim(Vector3 target)
+    {
+        SystemHolder.instance.playerObject.teleport(target + new Vector3(0, -1.6f, 2), new Vector3(0, 180, 0));
+        tick();
+    }
+
+    // Puts the player at point, looking straight down at it.
+    public static void aimDown(Vector3 point)
+    {
+        SystemHolder.instance.playerObject.teleport(point, new Vector3(90, 0, 0));
+        tick();
+    }
+
+    public static string prompt(string name)
+    {
+        return Object.FindObjectOfType<UIDocument>().rootVisualElement.Q<InteractionPromptElement>(name).Q<Label>().text;
+    }
+
+    public static bool played(string sound)
+    {
+        foreach (AudioSource source in SystemHolder.instance.liveListObject.GetComponentsInChildren<AudioSource>())
+        {
+            if (source.clip.name.Contains(sound))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     public static T place<T>(string prefab, Vector3 position) where T : Component
     {
-        return UnityEngine.Object.Instantiate(Resources.Load<GameObject>("PropPrefabs/" + prefab), position, Quaternion.identity).GetComponent<T>();
+        return Object.Instantiate(Resources.Load<GameObject>("PropPrefabs/" + prefab), position, Quaternion.identity).GetComponent<T>();
     }
 
     public static Prop* find(PropPrototypeId id)

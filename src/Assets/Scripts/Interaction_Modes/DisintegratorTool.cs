@@ -92,6 +92,7 @@ public class DisintegratorTool : InteractionMode
     protected void DisintegrateHighlighted()
     {
         _highlighted.GetComponent<IDisintegrate>().Disintegrate(this);
+        SystemHolder.instance.soundEffectManager.playOnce("Delete");
         ChangeHighlight();
     }
 }
