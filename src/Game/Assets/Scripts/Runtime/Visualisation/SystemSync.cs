@@ -4,6 +4,8 @@ using UnityEngine;
 // Keeps the scene showing the world: props through PropSyncer, pipes as PipeBodies.
 public class SystemSync
 {
+    // The layer that PipeInteraction's path check looks through.
+    const int pipeLayer = 11;
     public PropSyncer propSyncer;
     Dictionary<(ConnectionPointHandle, ConnectionPointHandle), PipeBody> pipes = new Dictionary<(ConnectionPointHandle, ConnectionPointHandle), PipeBody>();
 
@@ -42,7 +44,7 @@ public class SystemSync
         {
             if (!pipes.ContainsKey(key))
             {
-                PipeBody pipe = new GameObject("Pipe").AddComponent<PipeBody>();
+                PipeBody pipe = new GameObject("Pipe") { layer = pipeLayer }.AddComponent<PipeBody>();
                 pipe.transform.SetParent(SystemHolder.instance.liveListObject.transform);
                 pipe.setup(key.Item1, key.Item2);
                 pipes[key] = pipe;
