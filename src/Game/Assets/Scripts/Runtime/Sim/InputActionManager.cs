@@ -17,7 +17,7 @@ public class InputActionManager
         typeof(PlacePropUsingItemData), typeof(PlacePropWithCostData), typeof(MovePropData), typeof(DisintegrateData),
         typeof(SetPropUpgradeSlotData), typeof(CollectCollectableData), typeof(CollectSubstrateData), typeof(CycleGoalSinkInputData),
         typeof(CraftRecipeData), typeof(TakeStackOutputData), typeof(FillStackInputData),
-        typeof(ConnectPipeData), typeof(RemovePipeData), typeof(PlacePipeSphereData),
+        typeof(ConnectPipeData), typeof(RemovePipeData), typeof(PlacePipeSphereData), typeof(PlacePlatformData), typeof(RemovePlatformData),
     };
     static readonly MethodInfo readMethod = typeof(InputActionManager).GetMethod(nameof(read), BindingFlags.NonPublic | BindingFlags.Static);
 
@@ -317,5 +317,87 @@ public struct PlacePipeSphereData : IInputAction
         Prop* sphere = PropLogic.placeProp(world, PropPrototypeId.IntermediatePipeSphere, position, default);
         a = from.tryGet(world);
         PropLogic.connect(world, a, world.get(world.get(sphere->getNode(0))->getConnectionPoint(0)));
+    }
+}
+
+// Links start to end (each an existing platform or a new one at a position) as a platform segment.
+public struct PlacePlatformData : IInputAction
+{
+    public const float maxSegmentLength = 15f;
+    public PlatformPointNetworkIdentifier start;
+    public PlatformPointNetworkIdentifier end;
+
+    public static unsafe bool isGrounded(World world, PlatformPointNetworkIdentifier point)
+    {
+        Prop* platform = point.isPlatform ? point.u.platform.tryGet(world) : null;
+        return platform != null ? platform->data.platform.grounded : point.grounded;
+    }
+
+    // Why start can't be linked to end, or null if it can.
+    public static unsafe string whyCantLink(World world, PlatformPointNetworkIdentifier start, PlatformPointNetworkIdentifier end)
+    {
+        Prop* from = start.isPlatform ? start.u.platform.tryGet(world) : null;
+        Prop* to = end.isPlatform ? end.u.platform.tryGet(world) : null;
+        if (start.getPosition(world) == Utils.INVALID_VECTOR3 || end.getPosition(world) == Utils.INVALID_VECTOR3)
+        {
+            return "Missing end";
+        }
+        if ((from != null && from->data.platform.next != PropHandle.Null) || (to != null && (to == from || to->data.platform.previous != PropHandle.Null)))
+        {
+            return "Already linked";
+        }
+        if ((start.getPosition(world) - end.getPosition(world)).magnitude > maxSegmentLength)
+        {
+            return "Segment too long";
+        }
+        return !isGrounded(world, start) && !isGrounded(world, end) ? "Next segment must be grounded" : null;
+    }
+
+    static unsafe PropHandle platformAt(World world, PlatformPointNetworkIdentifier point)
+    {
+        if (point.isPlatform)
+        {
+            return point.u.platform.handle;
+        }
+        Prop* platform = PropLogic.placeProp(world, PropPrototypeId.Platform, point.u.position, default);
+        platform->data.platform.grounded = point.grounded;
+        return platform->getHandleToSelf();
+    }
+
+    public unsafe void apply(World world)
+    {
+        if (whyCantLink(world, start, end) != null)
+        {
+            return;
+        }
+        PropHandle from = platformAt(world, start);
+        PropHandle to = platformAt(world, end);
+        world.get(from)->data.platform.next = to;
+        world.get(to)->data.platform.previous = from;
+    }
+}
+
+public struct RemovePlatformData : IInputAction
+{
+    public PropNetworkIdentifier platform;
+
+    public unsafe void apply(World world)
+    {
+        Prop* p = platform.tryGet(world);
+        if (p == null)
+        {
+            return;
+        }
+        Prop* previous = world.tryGet(p->data.platform.previous);
+        Prop* next = world.tryGet(p->data.platform.next);
+        if (previous != null)
+        {
+            previous->data.platform.next = PropHandle.Null;
+        }
+        if (next != null)
+        {
+            next->data.platform.previous = PropHandle.Null;
+        }
+        PropLogic.removeProp(world, p);
     }
 }

@@ -14,6 +14,7 @@ public static unsafe class Tests
         substrateAndMachineMaker();
         actions();
         pipes();
+        platforms();
         saving();
         packets();
     }
@@ -268,6 +269,33 @@ public static unsafe class Tests
         check(PropLogic.whyCantConnect(world, point(world, spark, 0, 0), point(world, door, 1, 0)) != null, "a connected end is not free");
         apply(world, new RemovePipeData() { end = new ConnectionPointNetworkIdentifier(point(world, door, 0, 0)->getHandleToSelf()) });
         check(point(world, spark, 0, 0)->connectedTo == ConnectionPointHandle.Null, "removing a pipe frees both ends");
+    }
+
+    static void platforms()
+    {
+        World world = new World();
+        var ground = new PlatformPointNetworkIdentifier(new Vec3f(0, 0, 0), true);
+        var air = new PlatformPointNetworkIdentifier(new Vec3f(10, 5, 0), false);
+        apply(world, new PlacePlatformData() { start = ground, end = air });
+        check(propCount(world) == 2, "a segment makes both its platforms");
+        Prop* a = null, b = null;
+        for (int i = 0; i < world.props.slabs.size; i++)
+        {
+            Prop* p = world.props.slabs.get(i);
+            if (p->slabHeader.allocated)
+            {
+                if (p->data.platform.grounded) { a = p; } else { b = p; }
+            }
+        }
+        check(a->data.platform.next == b->getHandleToSelf() && b->data.platform.previous == a->getHandleToSelf(), "the end is linked as the next of the start");
+        apply(world, new PlacePlatformData() { start = new PlatformPointNetworkIdentifier(b), end = new PlatformPointNetworkIdentifier(new Vec3f(15, 5, 0), false) });
+        check(propCount(world) == 2, "after a floating platform the next must be grounded");
+        apply(world, new PlacePlatformData() { start = new PlatformPointNetworkIdentifier(b), end = new PlatformPointNetworkIdentifier(new Vec3f(30, 0, 0), true) });
+        check(propCount(world) == 2, "a segment longer than 15 m is refused");
+        apply(world, new PlacePlatformData() { start = new PlatformPointNetworkIdentifier(a), end = new PlatformPointNetworkIdentifier(new Vec3f(0, 0, 5), true) });
+        check(propCount(world) == 2, "a platform has one next");
+        apply(world, new RemovePlatformData() { platform = new PropNetworkIdentifier(b) });
+        check(propCount(world) == 1 && a->data.platform.next == PropHandle.Null, "deleting a platform unlinks its neighbours");
     }
 
     static void saving()

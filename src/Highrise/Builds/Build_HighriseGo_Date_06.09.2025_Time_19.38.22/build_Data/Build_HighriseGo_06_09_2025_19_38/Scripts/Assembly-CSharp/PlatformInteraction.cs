@@ -171,6 +171,44 @@ public class PlatformInteraction : InteractionMode {
 		return attachSurface.position + attachSurface.normal * value;
 	}
 
+	public unsafe override void ModeUpdate() {
+		World world = SystemHolder.instance.world;
+		if (!startPosition.isInvalid()) {
+			_currentInteractionRange = Mathf.Clamp(_currentInteractionRange + Input.mouseScrollDelta.y * interactionRangeStep, minInteractionRange, maxInteractionRange);
+		}
+		Utils.PlacementInfo attachSurfaceAtCursor = Utils.GetAttachSurfaceAtCursor(currentInteractionRange);
+		PlatformBehaviour targetPlatformBehaviour = getPlatformUnderCursor();
+		Prop* targetPlatform = ((Object)targetPlatformBehaviour != (Object)null) ? targetPlatformBehaviour.tryGetProp() : null;
+		if (targetPlatform == null) {
+			targetPlatformBehaviour = null;
+		}
+		bool targetPlatformIsInvalidConnectionTarget = targetPlatform != null && (startPosition.isInvalid()
+			? targetPlatform->data.platform.next != PropHandle.Null
+			: PlacePlatformData.whyCantLink(world, startPosition, new PlatformPointNetworkIdentifier(targetPlatform)) != null);
+		FinalPositions finalPositions = calculateFinalPositions(targetPlatformBehaviour, attachSurfaceAtCursor);
+		bool segmentTooLong = finalPositions.end != Utils.INVALID_VECTOR3 && Vector3.Distance(finalPositions.start, finalPositions.end) > maxSegmentLength;
+		bool tryingToPlaceSecondFloatingPlatform = !startPosition.isInvalid() && !PlacePlatformData.isGrounded(world, startPosition) && !PlacePlatformData.isGrounded(world, finalPositions.endIdentifier);
+		bool placementError = segmentTooLong || tryingToPlaceSecondFloatingPlatform || targetPlatformIsInvalidConnectionTarget;
+		updateToolLabels(targetPlatform, targetPlatformIsInvalidConnectionTarget, attachSurfaceAtCursor, segmentTooLong, tryingToPlaceSecondFloatingPlatform);
+		updateHolograms(targetPlatformBehaviour, finalPositions.start, finalPositions.end, placementError);
+		if (startPosition.isInvalid()) {
+			if (InputFixed.GetMouseButtonDown(0) && targetPlatform != null && !targetPlatformIsInvalidConnectionTarget) {
+				startPosition = new PlatformPointNetworkIdentifier(targetPlatform);
+			} else if (InputFixed.GetMouseButtonDown(0) && targetPlatform == null && attachSurfaceAtCursor.valid) {
+				startPosition = new PlatformPointNetworkIdentifier((Vec3f)finalPositions.start, true);
+			} else if (InputFixed.GetMouseButtonDown(1) && targetPlatform != null) {
+				SystemHolder.instance.inputActionManager.add(new RemovePlatformData { platform = new PropNetworkIdentifier(targetPlatform) });
+			}
+			return;
+		}
+		if (InputFixed.GetMouseButtonDown(1)) {
+			startPosition = PlatformPointNetworkIdentifier.INVALID;
+		} else if (InputFixed.GetMouseButtonDown(0) && !placementError && finalPositions.end != Utils.INVALID_VECTOR3) {
+			SystemHolder.instance.inputActionManager.add(new PlacePlatformData { start = startPosition, end = finalPositions.endIdentifier });
+			startPosition = PlatformPointNetworkIdentifier.INVALID;
+		}
+	}
+
 	private PlatformBehaviour getPlatformUnderCursor() {
 		FirstPersonController playerObject = SystemHolder.instance.playerObject;
 		if (playerObject.raycastHitsCount == 0) {
