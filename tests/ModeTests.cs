@@ -17,6 +17,7 @@ public unsafe class ModeTests
         Game.input("key Mouse0");
         Assert.Equal(1, Game.inventory.getCount(InventoryItemPrototypeId.PowerCell));
         Assert.True(Game.find(PropPrototypeId.CollectablePowerCell) == null);
+        Assert.True(Game.played("Ping"));
 
         Game.aim(new Vector3(4.65f, 1.3f, 0.8f));
         Assert.Equal("Insert Power Cell", Game.prompt("finger-mode-left-click"));

@@ -7,9 +7,7 @@ namespace DG.Tweening
 {
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc,
-        InOutCirc, InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce
+        InOutQuad
     }
 
     public static class DOTween
@@ -38,9 +36,8 @@ namespace DG.Tweening
     {
         internal Component target;
         internal Action<float> setter;
-        internal float duration, elapsed, delay, delayLeft, last;
+        internal float duration, elapsed, delayLeft, last;
         internal bool playing = true, forward = true, autoKill = true, killed;
-        internal Ease ease = Ease.OutQuad;
 
         internal void advance(float dt)
         {
@@ -66,7 +63,7 @@ namespace DG.Tweening
             if (p != last)
             {
                 last = p;
-                setter(evaluate(ease, p));
+                setter(evaluate(p));
             }
             if (forward ? e >= duration : e <= 0)
             {
@@ -102,60 +99,15 @@ namespace DG.Tweening
             }
         }
 
-        public void Restart(bool includeDelay = true)
+        public void Kill()
         {
-            if (!killed)
-            {
-                delayLeft = includeDelay ? delay : 0;
-                forward = playing = true;
-                last = -1;
-                go(0);
-            }
-        }
-
-        public void Kill(bool complete = false)
-        {
-            if (complete)
-            {
-                Complete();
-            }
             killed = true;
             playing = false;
             DOTween.live.Remove(this);
         }
 
-        public bool IsPlaying() => playing;
-        public bool IsActive() => !killed;
-
-        static float evaluate(Ease e, float t)
-        {
-            if (e == Ease.Unset)
-            {
-                e = Ease.OutQuad;
-            }
-            if (e == Ease.Linear)
-            {
-                return t;
-            }
-            int f = (e - Ease.InSine) / 3, v = (e - Ease.InSine) % 3;
-            return v == 0 ? easeIn(f, t) : v == 1 ? 1 - easeIn(f, 1 - t) : t < 0.5f ? easeIn(f, 2 * t) / 2 : 1 - easeIn(f, 2 - 2 * t) / 2;
-        }
-
-        static float easeIn(int f, float t) => f switch
-        {
-            0 => 1 - MathF.Cos(t * MathF.PI / 2),
-            < 5 => MathF.Pow(t, f + 1),
-            5 => t <= 0 ? 0 : MathF.Pow(2, 10 * t - 10),
-            6 => 1 - MathF.Sqrt(1 - t * t),
-            7 => t <= 0 || t >= 1 ? t : -MathF.Pow(2, 10 * t - 10) * MathF.Sin((10 * t - 10.75f) * 2 * MathF.PI / 3),
-            8 => t * t * (2.70158f * t - 1.70158f),
-            _ => 1 - bounceOut(1 - t)
-        };
-
-        static float bounceOut(float t) => t < 1 / 2.75f ? 7.5625f * t * t
-            : t < 2 / 2.75f ? 7.5625f * (t -= 1.5f / 2.75f) * t + 0.75f
-            : t < 2.5f / 2.75f ? 7.5625f * (t -= 2.25f / 2.75f) * t + 0.9375f
-            : 7.5625f * (t -= 2.625f / 2.75f) * t + 0.984375f;
+        // InOutQuad, the one Ease kept.
+        static float evaluate(float t) => t < 0.5f ? MathF.Pow(2 * t, 2) / 2 : 1 - MathF.Pow(2 - 2 * t, 2) / 2;
     }
 
     public class Tweener : Tween
@@ -164,15 +116,11 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween
-        {
-            t.ease = ease;
-            return t;
-        }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
 
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {
-            t.delay = t.delayLeft = delay;
+            t.delayLeft = delay;
             return t;
         }
 
@@ -188,12 +136,6 @@ namespace DG.Tweening
         public static T Pause<T>(this T t) where T : Tween
         {
             t.playing = false;
-            return t;
-        }
-
-        public static T Play<T>(this T t) where T : Tween
-        {
-            t.playing = !t.killed;
             return t;
         }
     }

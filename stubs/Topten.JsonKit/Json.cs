@@ -1,5 +1,4 @@
 // Stand-in for the JsonKit plug-in's Json.Parse/Json.Format, handing the work to System.Text.Json.
-using System.Collections.Generic;
 using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;

@@ -15,9 +15,6 @@ namespace UnityEngine.UIElements
 
         public static UQueryBuilder<T> Query<T>(this VisualElement e, string name = null, string className = null) where T : VisualElement
             => new UQueryBuilder<T>(e ?? throw new ArgumentNullException(nameof(e)), name, className);
-
-        public static UQueryBuilder<VisualElement> Query(this VisualElement e, string name = null, string className = null)
-            => e.Query<VisualElement>(name, className);
     }
 
     public struct UQueryBuilder<T> where T : VisualElement
@@ -45,8 +42,5 @@ namespace UnityEngine.UIElements
 
         public List<T> ToList() => all().ToList();
         public T First() => all().FirstOrDefault();
-        public T Last() => all().LastOrDefault();
-
-        public void ForEach(Action<T> action) => ToList().ForEach(action);
     }
 }

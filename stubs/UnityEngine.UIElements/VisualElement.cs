@@ -13,14 +13,7 @@ namespace UnityEngine.UIElements
         public string name { get; set; }
         public VisualElement parent { get; private set; }
         public IStyle style { get; } = new IStyle();
-        public bool visible { get; set; } = true;
-        public bool enabledSelf { get; private set; } = true;
-        public bool enabledInHierarchy => enabledSelf && (parent == null || parent.enabledInHierarchy);
-        public int childCount => kids.Count;
-        public VisualElement this[int index] => kids[index];
 
-        public IEnumerable<VisualElement> Children() => kids;
-        public void SetEnabled(bool value) => enabledSelf = value;
         public void Add(VisualElement child) => Insert(kids.Count, child);
 
         public void Insert(int index, VisualElement child)
@@ -61,18 +54,6 @@ namespace UnityEngine.UIElements
 
         public void RemoveFromHierarchy() => parent?.Remove(this);
 
-        public bool Contains(VisualElement child)
-        {
-            for (var p = child?.parent; p != null; p = p.parent)
-            {
-                if (p == this)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public void AddToClassList(string className)
         {
             if (!classes.Contains(className))
@@ -83,8 +64,6 @@ namespace UnityEngine.UIElements
 
         public void RemoveFromClassList(string className) => classes.Remove(className);
         public bool ClassListContains(string cls) => classes.Contains(cls);
-        public void ClearClassList() => classes.Clear();
-        public IEnumerable<string> GetClasses() => classes;
 
         public void EnableInClassList(string className, bool enable)
         {
@@ -140,11 +119,6 @@ namespace UnityEngine.UIElements
 
     public class Label : TextElement
     {
-        public Label()
-        {
-        }
-
-        public Label(string text) => this.text = text;
     }
 
     public class UIDocument : MonoBehaviour

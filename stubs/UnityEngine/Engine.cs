@@ -156,7 +156,6 @@ namespace UnityEngine
         public static float deltaTime => 1f / 60;
         public static float fixedDeltaTime => 1f / 60;
         public static float time => frameCount / 60f;
-        public static float fixedTime => time;
         public static int frameCount { get; internal set; }
     }
 
@@ -164,7 +163,6 @@ namespace UnityEngine
     {
         Error,
         Assert,
-        Warning,
         Log,
         Exception
     }
@@ -189,8 +187,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => log(message, LogType.Log);
-        public static void LogWarning(object message) => log(message, LogType.Warning);
-        public static void LogError(object message) => log(message, LogType.Error);
 
         public static void LogException(Exception exception)
         {

@@ -18,15 +18,13 @@ namespace UnityEngine
 
         static readonly List<Cmd> queue = new List<Cmd>();
         static readonly Dictionary<KeyCode, int> until = new Dictionary<KeyCode, int>();
-        static HashSet<KeyCode> now = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
+        static HashSet<KeyCode> now = new HashSet<KeyCode>();
         static float mx, my;
         static int last;
         internal static readonly System.Threading.ManualResetEventSlim ready = new System.Threading.ManualResetEventSlim();
 
         public static Vector2 mouseScrollDelta { get; private set; }
         public static bool GetKey(KeyCode key) => now.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => now.Contains(key) && !before.Contains(key);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => axisName == "Mouse X" ? mx : axisName == "Mouse Y" ? my : throw new ArgumentException("Input Axis " + axisName + " is not setup.");
 
         // Queues one script command (optionally with a leading tick) for the next tick.
@@ -127,7 +125,6 @@ namespace UnityEngine
                 queue.RemoveAll(c => c.tick <= f);
             }
             mouseScrollDelta = new Vector2(0, scroll);
-            (before, now) = (now, before);
             now.Clear();
             foreach (var kv in until)
             {
@@ -146,7 +143,6 @@ namespace UnityEngine
             }
             until.Clear();
             now.Clear();
-            before.Clear();
             mx = my = last = 0;
             mouseScrollDelta = default;
         }
@@ -154,17 +150,10 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
-        Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        LeftShift = 304,
-        LeftControl = 306,
-        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+        A = 97, D = 100, E, H = 104, J = 106, K, L, Q = 113, S = 115, U = 117, W = 119, Y = 121,
+        Mouse0 = 323, Mouse1,
+        // The highest value, above every key read: InputFixed sizes its arrays by it.
         JoystickButton0 = 330
     }
 }

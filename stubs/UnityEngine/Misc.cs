@@ -49,8 +49,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60;
-        public static Camera main => FindObjectOfType<Camera>();
     }
 
     public class AudioSource : Behaviour
@@ -67,13 +65,10 @@ namespace UnityEngine
             playing = true;
             started = Time.time;
         }
-
-        public void Stop() => playing = false;
     }
 
     public class Material : Object
     {
-        public Color color = Color.white;
     }
 
     public class Mesh : Object
@@ -100,7 +95,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         public int value;
-        public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
     }
 }
@@ -116,7 +110,4 @@ namespace UnityEngine.Serialization
 
 namespace Unity.Collections.LowLevel.Unsafe
 {
-    internal static class UnsafeUtility
-    {
-    }
 }

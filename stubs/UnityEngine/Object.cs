@@ -20,7 +20,6 @@ namespace UnityEngine
         public int GetInstanceID() => id;
         public override int GetHashCode() => id;
         public override bool Equals(object o) => this == o as Object;
-        public override string ToString() => name + " (" + GetType().FullName + ")";
         public static bool operator ==(Object a, Object b) => a is null || a.destroyed ? b is null || b.destroyed : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => o != null;
@@ -36,7 +35,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object => live<T>().ToArray();
         static IEnumerable<T> live<T>() => Engine.scene.Where(c => !c.destroyed && c.go.activeInHierarchy).OfType<T>();
 
-        public static void DestroyImmediate(Object obj) => Destroy(obj);
         public static void Destroy(Object obj)
         {
             if (obj is null || obj.destroyed || obj is Transform)
@@ -65,7 +63,6 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object => make(original, null, true, false, default, default);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => make(original, parent, false, false, default, default);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => make(original, parent, worldPositionStays, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => make(original, null, false, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => make(original, parent, false, true, position, rotation);

@@ -13,17 +13,6 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = ~0)
-        {
-            var l = cast(origin, direction, 0f, maxDistance, layerMask);
-            hitInfo = default;
-            foreach (var h in l)
-            {
-                if (hitInfo.collider == null || h.distance < hitInfo.distance) hitInfo = h;
-            }
-            return l.Count > 0;
-        }
-
         public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = ~0)
         {
             var l = cast(ray.origin, ray.direction, 0f, maxDistance, layerMask);
@@ -32,8 +21,6 @@ namespace UnityEngine
             return n;
         }
 
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = ~0) => cast(ray.origin, ray.direction, 0f, maxDistance, layerMask).ToArray();
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = ~0) => cast(origin, direction, 0f, maxDistance, layerMask).ToArray();
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = ~0) => cast(origin, direction, radius, maxDistance, layerMask).ToArray();
 
         public static void SyncTransforms()

@@ -25,6 +25,7 @@ public class FingerInteraction : InteractionMode
         IInteractable interactable = _highlighted.GetComponent<IInteractable>();
         if (!interactable.IsInteractable(this)) { return; }
         interactable.Interact(this);
+        SystemHolder.instance.soundEffectManager.playOnce("Ping");
         ChangeHighlight();
     }
 

@@ -37,23 +37,3 @@ public class GameHud : MonoBehaviour
         current?.updateTooltip(tooltip);
     }
 }
-
-public class MusicManager
-{
-    AudioSource source;
-
-    public MusicManager()
-    {
-        source = new GameObject("Music").AddComponent<AudioSource>();
-        source.clip = Resources.Load<AudioClip>("Music/Music");
-        source.Play();
-    }
-
-    public void doUpdate()
-    {
-        if (!source.isPlaying)
-        {
-            source.Play();
-        }
-    }
-}

@@ -43,6 +43,7 @@ public partial class PipeInteraction
         ChangeRightClickPrompt("RMB: cancel pipe");
         if (InputFixed.GetMouseButtonDown(1)) {
             cancelPipe();
+            SystemHolder.instance.soundEffectManager.playOnce("Back");
             return;
         }
 
