@@ -22,7 +22,9 @@ public unsafe class NetworkTests
         info.Environment[Client.addressVariable] = "127.0.0.1";
         info.Environment["XDG_CONFIG_HOME"] = Path.GetTempPath();
         using Process client = Process.Start(info);
-        var output = client.StandardOutput.ReadToEndAsync();
+        var output = new System.Text.StringBuilder();
+        client.OutputDataReceived += (sender, line) => output.Append(line.Data + "\n");
+        client.BeginOutputReadLine();
         bool filled = false;
         while (!client.HasExited)
         {
@@ -36,10 +38,12 @@ public unsafe class NetworkTests
             }
         }
         Game.input("key L");
+        client.WaitForExit();
+        string text = output.ToString();
 
-        string[] dumps = output.Result.Split("\nVisualElement\n");
+        string[] dumps = text.Split("\nVisualElement\n");
         Assert.Equal(0, client.ExitCode);
-        Assert.Contains("Joined 127.0.0.1", output.Result);
+        Assert.Contains("Joined 127.0.0.1", text);
         Assert.Contains("\"Take Power Cell\"", dumps[1]);
         Assert.True(filled && Game.find(PropPrototypeId.CollectablePowerCell) == null && Game.find(PropPrototypeId.EndGoalSink)->getUpgraded(0));
         Assert.Contains("\"Take Power Cell\"", dumps[2]);

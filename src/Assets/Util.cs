@@ -143,6 +143,5 @@ public class Array2D<T>
         data = new T[width * height];
     }
 
-    public T get(int x, int y) => data[y * width + x];
     public void set(int x, int y, T value) => data[y * width + x] = value;
 }
