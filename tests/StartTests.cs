@@ -54,12 +54,18 @@ public unsafe class StartTests
     }
 
     [Fact]
-    public void theOtherModesRunTheirMainsAndEnd()
+    public void theGamesOwnChecksPass()
+    {
+        (int code, string output) = Game.run("", "--", "run_tests");
+        Assert.True(code == 0, output);
+    }
+
+    [Fact]
+    public void inspectPaddingPrintsTheLayoutsAndAnUnknownModeFails()
     {
         (int code, string output) = Game.run("", "--", "inspect_padding");
         Assert.Equal(0, code);
         Assert.Contains("struct ConnectionPoint", output);
-        Assert.Equal(0, Game.run("", "--", "run_tests").Item1);
         Assert.NotEqual(0, Game.run("", "--", "no_such_mode").Item1);
     }
 }
