@@ -17,6 +17,11 @@ public unsafe class PipeToolTests
         Game.aim(new Vector3(0.6f, 0.5f, 0));
         Assert.Equal("LMB: start pipe", Game.prompt("pipe-mode-left-click"));
         Game.input("key Mouse0");
+        Game.input("key Alpha1");
+        Game.input("key Alpha2");
+        Game.aim(new Vector3(0.6f, 0.5f, 0));
+        Assert.Equal("LMB: start pipe", Game.prompt("pipe-mode-left-click"));
+        Game.input("key Mouse0");
         Game.aimDown(new Vector3(2, 0, 1));
         Assert.Equal("LMB: place pipe sphere", Game.prompt("pipe-mode-left-click"));
         Game.input("key Mouse0");

@@ -19,6 +19,9 @@ public partial class PipeInteraction
         World world = SystemHolder.instance.world;
         ConnectionPointBody endUnderCursor = freeEnd(CheckPipeEndUnderCursor());
 
+        if (buildingFromHandle == null) {
+            cancelPipe();
+        }
         if (pipePlacementStep == 0) {
             temporaryPipeBody.invalidate();
             if (endUnderCursor != null) {
