@@ -44,7 +44,7 @@ public unsafe class ModeTests
     {
         Game.startWith(new[] { ResearchId.Lights });
         Game.inventory.add(InventoryItemPrototypeId.LightUnit, 16);
-        Game.input("key Alpha6");
+        Game.input("key Alpha5");
         Game.aimDown(new Vector3(3, 0, 3));
         Game.input("key Mouse0");
         Assert.True(Vector3.Distance(new Vector3(3, 0, 3), Game.find(PropPrototypeId.PlaceableLamp)->position) < 0.1f);
@@ -60,8 +60,10 @@ public unsafe class ModeTests
     {
         Game.startWith(new[] { ResearchId.Itemization });
         Game.inventory.add(InventoryItemPrototypeId.Reducer, 1);
-        Game.input("key Alpha5");
+        Game.input("key Alpha8");
         Game.input("key E");
+        VisualElement bar = Object.FindObjectOfType<UIDocument>().rootVisualElement.Q<VisualElement>("bottom-center").Q<VisualElement>("prefab-toolbar");
+        Assert.True(bar.Q<VisualElement>("icon-reducer").ClassListContains("selected"));
         Game.aimDown(new Vector3(2, 0, 2));
         Assert.Equal("LMB: Place Reducer", Game.prompt("placer-mode-left-click"));
         Game.input("key Mouse0");
@@ -73,7 +75,7 @@ public unsafe class ModeTests
     public void moveModePicksUpTurnsAndPutsDownAMachine()
     {
         Game.startWith(new[] { ResearchId.MachineMoving }, () => Game.place<PropBehaviour>("BioVat", Vector3.zero));
-        Game.input("key Alpha7");
+        Game.input("key Alpha6");
         Game.aim(new Vector3(0, 0.5f, 0));
         Game.input("key Mouse0");
         Game.aimDown(new Vector3(4, 0, 1));

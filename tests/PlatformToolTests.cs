@@ -29,7 +29,7 @@ public unsafe class PlatformToolTests
     public void buildsLinksDeletesAndRefusesPlatforms()
     {
         Game.startWith(new[] { ResearchId.Platforms });
-        Game.input("key Alpha8");
+        Game.input("key Alpha7");
         click(0, 5);
         click(5, 10);
         click(10, 0);

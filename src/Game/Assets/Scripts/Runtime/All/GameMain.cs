@@ -45,7 +45,7 @@ public static class GameMain
         selector.allModes = new List<InteractionMode>()
         {
             modes.AddComponent<FingerInteraction>(), pipes, modes.AddComponent<PipePaintTool>(), modes.AddComponent<DisintegratorTool>(),
-            placer, modes.AddComponent<LightPlacerInteraction>(), mover, modes.AddComponent<PlatformInteraction>(),
+            modes.AddComponent<LightPlacerInteraction>(), mover, modes.AddComponent<PlatformInteraction>(), placer,
         };
         foreach (InteractionMode mode in selector.allModes)
         {
