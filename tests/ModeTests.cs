@@ -84,6 +84,10 @@ public unsafe class ModeTests
         Prop* bioVat = Game.find(PropPrototypeId.BioVat);
         Assert.True(Vector3.Distance(new Vector3(4, 0, 1), bioVat->position) < 0.1f);
         Assert.Equal(43f, bioVat->eulerRotation.y, 2);
+
+        SystemHolder.instance.inputActionManager.add(new MovePropData() { prop = new PropNetworkIdentifier(bioVat), position = bioVat->position, eulerRotation = new Vector3(0, 90, 0) });
+        Game.tick();
+        Assert.Equal(90f, Assert.Single(Object.FindObjectsOfType<BioVatBehaviour>()).transform.eulerAngles.y, 2);
     }
 
     [Fact]

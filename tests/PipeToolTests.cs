@@ -10,9 +10,13 @@ public unsafe class PipeToolTests
     {
         Game.startWith(new[] { ResearchId.Pipes }, () =>
         {
+            Game.place<PropBehaviour>("CollectablePowerCell", new Vector3(-4, 0, 0));
             Game.place<PropBehaviour>("SourceSpark", Vector3.zero);
             Game.place<PropBehaviour>("DoorSingle", new Vector3(4, 0, -2));
+            Game.place<PropBehaviour>("IntermediatePipeSphere", new Vector3(-20, 0, 20));
         });
+        Game.aim(new Vector3(-4, 0.2f, 0));
+        Game.input("key Mouse0");
         Game.input("key Alpha2");
         Game.aim(new Vector3(0.6f, 0.5f, 0));
         Assert.Equal("LMB: start pipe", Game.prompt("pipe-mode-left-click"));

@@ -73,7 +73,7 @@ public class PropSyncer
         };
     }
 
-    unsafe bool isStillAlive(PropBehaviour liveObject)
+    unsafe bool isStillAlive(LiveKey liveKey, PropBehaviour liveObject)
     {
         Prop* prop = world.tryGet(liveObject.propHandle);
         if (prop == null)
@@ -88,6 +88,9 @@ public class PropSyncer
         if (prop->position != liveObject.transform.position)
             return false;
 
+        if (!prop->eulerRotation.Equals(liveKey.eulerRotation))
+            return false;
+
         if ((prop->position - SystemHolder.instance.playerObject.transform.position).sqrMagnitude > 1e32f)
             return false;
 
@@ -100,7 +103,7 @@ public class PropSyncer
         List<LiveKey> toRemove = default;
         foreach ((LiveKey liveKv, PropBehaviour liveValue) in liveObjects)
         {
-            if (!isStillAlive(liveValue))
+            if (!isStillAlive(liveKv, liveValue))
             {
                 PropBehaviour liveObject = liveValue;
                 objectPools[liveObject.PropPrototypeId].destroy(liveObject);

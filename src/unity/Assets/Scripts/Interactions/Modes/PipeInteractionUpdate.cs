@@ -58,6 +58,7 @@ public partial class PipeInteraction
                 if (sphere->slabHeader.allocated && sphere->prototypeId == PropPrototypeId.IntermediatePipeSphere && sphere->position == waitingForSphereAt.Value) {
                     buildingFromHandle = new ConnectionPointNetworkIdentifier(world.get(sphere->getNode(0))->getConnectionPoint(1));
                     waitingForSphereAt = null;
+                    break;
                 }
             }
             return;
