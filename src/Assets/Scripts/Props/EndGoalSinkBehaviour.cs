@@ -40,6 +40,10 @@ public class EndGoalSinkBehaviour : PropBehaviour, IAmMovable, TooltipProvider
         updateFluidOnlyNeedTooltip(tooltip);
         World world = SystemHolder.instance.world;
         Prop* prop = tryGetProp();
+        if (prop == null)
+        {
+            return;
+        }
         Node* node = world.get(prop->getNode(0));
         ConnectionPoint* cp = world.get(node->getConnectionPoint(0));
 

@@ -15,6 +15,10 @@ public class IntermediatePipeSphereBehaviour : PropBehaviour
             return;
         }
         Prop* prop = tryGetProp();
+        if (prop == null)
+        {
+            return;
+        }
         Node* node = SystemHolder.instance.world.get(prop->getNode(0));
         if(node == null)
         {

@@ -28,6 +28,10 @@ public class LoomBehaviour : PropBehaviour, IAmMovable, TooltipProvider
         updateFluidOnlyNeedTooltip(tooltip);
         World world = SystemHolder.instance.world;
         Prop* prop = tryGetProp();
+        if (prop == null)
+        {
+            return;
+        }
         Node* node = world.get(prop->getNode(0));
 
         tooltip.Q<StatusElement>("satisfied").status = node->satisfied ? "Active" : "Inactive";

@@ -54,6 +54,10 @@ public class RecyclerBehavior : PropBehaviour, IAmMovable, TooltipProvider
         updateFluidOnlyNeedTooltip(tooltip);
         World world = SystemHolder.instance.world;
         Prop* prop = tryGetProp();
+        if (prop == null)
+        {
+            return;
+        }
         Node* node = world.get(prop->getNode(0));
 
         tooltip.Q<StatusElement>("scrap").status = prop->data.itemMaker.inputCount + " / " + prop->data.itemMaker.maxInput;

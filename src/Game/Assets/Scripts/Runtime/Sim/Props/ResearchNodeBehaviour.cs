@@ -101,6 +101,10 @@ public class ResearchNodeBehaviour : PropBehaviour, TooltipProvider
         updateFluidOnlyNeedTooltip(tooltip);
 
         Prop* prop = tryGetProp();
+        if (prop == null)
+        {
+            return;
+        }
 
         bool isActive = SystemHolder.instance.world.data.researchData.getUnlocked(getProp()->data.researchNode.researchId);
         bool upgraded = prop->getUpgraded(0);

@@ -21,6 +21,9 @@ public class BioVatBehaviour : PropBehaviour, IAmMovable, TooltipProvider {
 		this.updateFluidOnlyNeedTooltip(tooltip);
 		World world = SystemHolder.instance.world;
 		Prop* prop = tryGetProp();
+		if (prop == null) {
+			return;
+		}
 		Node* node = world.get(prop->getNode(0));
 		tooltip.Q<StatusElement>("satisfied").status = (node->satisfied ? "Active" : "Inactive");
 		tooltip.Q<StatusElement>("satisfied").SetCorrectness(node->satisfied);
