@@ -213,7 +213,8 @@ public unsafe struct ClientToServerPacket
     public List<byte[]> unpack()
     {
         List<byte[]> list = new List<byte[]>();
-        for (int i = 0; i < actionBytes; i += 1 + actions[i])
+        int end = Math.Min(actionBytes, actionCapacity);
+        for (int i = 0; i < end && i + 1 + actions[i] <= end; i += 1 + actions[i])
         {
             byte[] action = new byte[actions[i]];
             for (int b = 0; b < action.Length; b++)

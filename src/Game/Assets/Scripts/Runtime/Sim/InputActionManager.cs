@@ -35,14 +35,17 @@ public class InputActionManager
     {
         foreach (byte[] bytes in actions)
         {
-            ((IInputAction)readMethod.MakeGenericMethod(actionTypes[bytes[0]]).Invoke(null, new object[] { bytes })).apply(world);
+            if (bytes.Length > 0 && bytes[0] < actionTypes.Length)
+            {
+                ((IInputAction)readMethod.MakeGenericMethod(actionTypes[bytes[0]]).Invoke(null, new object[] { bytes }))?.apply(world);
+            }
         }
         actions.Clear();
     }
 
     static IInputAction read<T>(byte[] bytes) where T : unmanaged, IInputAction
     {
-        return MemoryMarshal.Read<T>(bytes.AsSpan(1));
+        return bytes.Length - 1 < Unsafe.SizeOf<T>() ? null : MemoryMarshal.Read<T>(bytes.AsSpan(1));
     }
 
     public static InventoryItemPrototypeId stackOutputItem(PropPrototypeId id)
