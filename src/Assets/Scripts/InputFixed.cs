@@ -12,8 +12,8 @@ public static class InputFixed
         var values = System.Enum.GetValues(typeof(KeyCode)).Cast<KeyCode>();
 
         maxValue = values.Select(x=>(int)x).Max();
-        previous = new bool[maxValue];
-        current = new bool[maxValue];
+        previous = new bool[maxValue + 1];
+        current = new bool[maxValue + 1];
     }
 
     public static void update()
@@ -22,7 +22,7 @@ public static class InputFixed
         current = previous;
         previous = temp;
 
-        for (int i = 0; i < maxValue; i++)
+        for (int i = 0; i <= maxValue; i++)
         {
             if (System.Enum.IsDefined(typeof(KeyCode), i))
             {

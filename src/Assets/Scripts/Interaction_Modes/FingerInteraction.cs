@@ -54,6 +54,10 @@ public class FingerInteraction : InteractionMode
                 primaryInterface.GetPrimaryVerb(out string verb, out bool verbEnabled);
                 ChangeLeftClickPrompt(verb, verbEnabled);
             }
+            else
+            {
+                ChangeLeftClickPrompt("");
+            }
         }
         else
         {

@@ -33,6 +33,12 @@ public class MoveObjectInteraction : InteractionMode
         hologramInstance = GameObject.Instantiate(hologramPrefab);
     }
 
+    public override void ActivateMode()
+    {
+        base.ActivateMode();
+        hologramInstance.SetActive(selectedSomething);
+    }
+
     public override void DeactivateMode()
     {
         base.DeactivateMode();
@@ -60,6 +66,7 @@ public class MoveObjectInteraction : InteractionMode
         if (selectedSomething && currentlyMoving.tryGet(SystemHolder.instance.world) == null)
         {
             selectedSomething = false;
+            hologramInstance.SetActive(false);
             return;
         }
 

@@ -35,7 +35,7 @@ public class LevelGenerator : MonoBehaviour
         var localRnd = new System.Random(1234);
         for (int layer = 0; layer < procgenSystem.width; layer++) {
             for (int i = 0; i < procgenSystem.width; i++) {
-                int rot = localRnd.Next(0, 3);
+                int rot = localRnd.Next(0, 4);
                 Quaternion rotation = Quaternion.Euler(0f, rot * 90f, 0f);
 
                 var chunkGO = UnityEngine.Object.Instantiate(

@@ -6,7 +6,7 @@ public class PrefabSpawner : MonoBehaviour {
 	public int quantityOfEach = 20;
 
 	public void Generate() {
-		for (int i = base.transform.childCount - 1; i > 0; i--) {
+		for (int i = base.transform.childCount - 1; i >= 0; i--) {
 			Object.Destroy(base.transform.GetChild(i).gameObject);
 		}
 		GameObject[] array = prefabs;

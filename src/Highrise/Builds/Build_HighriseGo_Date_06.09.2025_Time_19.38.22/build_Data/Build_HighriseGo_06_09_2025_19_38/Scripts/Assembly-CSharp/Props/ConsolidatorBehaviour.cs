@@ -65,6 +65,9 @@ public class ConsolidatorBehaviour : PropBehaviour, IAmMovable, TooltipProvider 
 		base.updateTooltip(tooltip);
 		World world = SystemHolder.instance.world;
 		Prop* prop = tryGetProp();
+		if (prop == null) {
+			return;
+		}
 		int satisfiedCount = 0;
 		for (int i = 0; i < prop->nodeCount; i++) {
 			if (world.get(prop->getNode(i))->satisfied) {
@@ -76,7 +79,7 @@ public class ConsolidatorBehaviour : PropBehaviour, IAmMovable, TooltipProvider 
 		string text = "Time until full: Never";
 		if (satisfiedCount > 0) {
 			int missing = prop->data.itemMaker.maxStored - prop->data.itemMaker.storedCount;
-			int cycles = Math.Max(1, missing / satisfiedCount);
+			int cycles = Math.Max(1, (missing + satisfiedCount - 1) / satisfiedCount);
 			ulong ticksToNextCycle = 3000 - world.data.currentTick % 3000;
 			ulong ticksUntilFull = 3000 * (ulong)(cycles - 1) + ticksToNextCycle;
 			text = ((prop->data.itemMaker.storedCount == prop->data.itemMaker.maxStored) ? "Output Full" : ("Time until full: " + Utils.formatSecondsAsTime(ticksUntilFull / 60)));
