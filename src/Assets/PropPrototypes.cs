@@ -323,7 +323,7 @@ public class PropPrototypes
     class Builder
     {
         public PropPrototype prototype = new PropPrototype();
-        public int nextSlateGroup = 0;
+        public int nextSlotGroup = 0;
         public Builder(PropPrototypeId id)
         {
             prototype.id = id;
@@ -415,10 +415,10 @@ public class PropPrototypes
 
         public UpgradeSlotGroupBuilder slot(InventoryItemPrototypeId itemType)
         {
-            builder.prototype.upgradeSlots.Add(new UpgradeSlotPrototype { itemType = itemType, group = builder.nextSlateGroup });
+            builder.prototype.upgradeSlots.Add(new UpgradeSlotPrototype { itemType = itemType, group = builder.nextSlotGroup });
             return this;
         }
 
-        public Builder build() { builder.nextSlateGroup += 1; return builder; }
+        public Builder build() { builder.nextSlotGroup += 1; return builder; }
     }
 }

@@ -92,8 +92,8 @@ public abstract class InteractionMode : MonoBehaviour
 
     public void DestroyModeLabel()
     {
-        Label mobilityLabel = uiRoot.Q<Label>(uiID + "-label");
-        toolNameElement.Remove(mobilityLabel);
+        Label modeLabel = uiRoot.Q<Label>(uiID + "-label");
+        toolNameElement.Remove(modeLabel);
 
         VisualElement leftClickPromptElement = uiRoot.Q<InteractionPromptElement>(uiID + "-left-click");
         interactionPromptElement.Remove(leftClickPromptElement);

@@ -45,7 +45,7 @@ public class MoveObjectInteraction : InteractionMode
         hologramInstance.SetActive(false);
     }
 
-    IAmMovable CheckMovableEndUnderCursor()
+    IAmMovable CheckMovableUnderCursor()
     {
         FirstPersonController player = SystemHolder.instance.playerObject;
         if (player.raycastHitsCount == 0) { return null; }
@@ -73,12 +73,12 @@ public class MoveObjectInteraction : InteractionMode
         // move stuff
         if (!selectedSomething)
         {
-            IAmMovable movableEnd = CheckMovableEndUnderCursor();
-            if (movableEnd != null)
+            IAmMovable movable = CheckMovableUnderCursor();
+            if (movable != null)
             {
                 World world = SystemHolder.instance.world;
 
-                PropHandle propHandle = movableEnd.GetHandle();
+                PropHandle propHandle = movable.GetHandle();
                 PropPrototypeId propPrototype = (*world.get(propHandle)).prototypeId;
 
                 ChangeLeftClickPrompt($"Move ({propPrototype})");

@@ -89,12 +89,12 @@ public class InteractionModeSelector : MonoBehaviour
             {
                 InteractionMode mode = allModes[i];
                 VisualElement squareIcon = uiRoot.rootVisualElement.Q<VisualElement>("icon-" + mode.uiID);
-                bool newValue = mode.IsUnlocked();
-                bool wasLocked = squareIcon.ClassListContains("toolbar-icon-active");
+                bool isUnlocked = mode.IsUnlocked();
+                bool wasUnlocked = squareIcon.ClassListContains("toolbar-icon-active");
                 long currentTick = (long)world.data.currentTick;
 
                 // Start flashing icons when they unlock
-                if (!wasLocked && newValue)
+                if (!wasUnlocked && isUnlocked)
                 {
                     flashingStartTicks[i] = currentTick;
                 }
@@ -108,7 +108,7 @@ public class InteractionModeSelector : MonoBehaviour
                     squareIcon.style.unityBackgroundImageTintColor = new StyleColor(Color.white);
                 }
 
-                if (newValue)
+                if (isUnlocked)
                 {
                     squareIcon.AddToClassList("toolbar-icon-active");
                 }

@@ -64,14 +64,14 @@ public class LevelGenerator : MonoBehaviour
                 sectorData.set(i, layer, sector);
 
                 // No, it's not exactly cleaner; however, it's rather clearer to see what happens to which.
-                Direction backfrontleft = (Direction)(rot%4);
-                Direction frontbackleft = (Direction)((2+rot)%4);
-                Direction leftrightleft = (Direction)((1+rot)%4);
-                Direction rightleftleft = (Direction)((3+rot)%4);
-                setDoorOpen(chunkGO, "North", procgenSystem.getOpen(i, layer, backfrontleft),   backfrontleft);
-                setDoorOpen(chunkGO, "South", procgenSystem.getOpen(i, layer, frontbackleft),   frontbackleft);
-                setDoorOpen(chunkGO, "East",  procgenSystem.getOpen(i, layer, leftrightleft),   leftrightleft);
-                setDoorOpen(chunkGO, "West",  procgenSystem.getOpen(i, layer, rightleftleft),   rightleftleft);
+                Direction north = (Direction)(rot%4);
+                Direction south = (Direction)((2+rot)%4);
+                Direction east = (Direction)((1+rot)%4);
+                Direction west = (Direction)((3+rot)%4);
+                setDoorOpen(chunkGO, "North", procgenSystem.getOpen(i, layer, north), north);
+                setDoorOpen(chunkGO, "South", procgenSystem.getOpen(i, layer, south), south);
+                setDoorOpen(chunkGO, "East",  procgenSystem.getOpen(i, layer, east),  east);
+                setDoorOpen(chunkGO, "West",  procgenSystem.getOpen(i, layer, west),  west);
             }
         }
 

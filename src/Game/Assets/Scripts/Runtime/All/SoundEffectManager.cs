@@ -13,14 +13,14 @@ public class SoundEffectManager
 
     public SoundEffectManager()
     {
-        ea("Back", -20);
-        ea("Delete", -15);
-        ea("Ping", -18);
-        ea("PlacePipe", -15);
+        add("Back", -20);
+        add("Delete", -15);
+        add("Ping", -18);
+        add("PlacePipe", -15);
 
         for (int i = 0; i < 10; i++)
         {
-            ea($"footstep0{i}", -25);
+            add($"footstep0{i}", -25);
         }
     }
 
@@ -65,7 +65,7 @@ public class SoundEffectManager
         }
     }
 
-    void ea(string name, float volumeAdjustDb)
+    void add(string name, float volumeAdjustDb)
     {
         soundEffects[name] = SoundEffect.load(name, volumeAdjustDb);
     }

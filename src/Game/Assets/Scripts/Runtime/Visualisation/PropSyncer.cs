@@ -42,12 +42,12 @@ public class PropSyncer
         if (node == null)
             return null;
 
-        PropBehaviour dbPair = (tryGet(node->owner));
-        if (dbPair == null)
+        PropBehaviour owner = tryGet(node->owner);
+        if (owner == null)
             return null;
 
 
-        return dbPair.nodeBodies[node->indexInOwner];
+        return owner.nodeBodies[node->indexInOwner];
     }
 
     public unsafe ConnectionPointBody tryGet(ConnectionPointHandle connectionPointHandle)
@@ -56,11 +56,11 @@ public class PropSyncer
         if (connectionPoint == null)
             return null;
 
-        NodeBody dbPair = (tryGet(connectionPoint->owner));
-        if (dbPair == null)
+        NodeBody owner = tryGet(connectionPoint->owner);
+        if (owner == null)
             return null;
 
-        return dbPair.connectionPointBodies[connectionPoint->indexInOwner];
+        return owner.connectionPointBodies[connectionPoint->indexInOwner];
     }
 
     unsafe LiveKey getLiveKey(Prop* prop)
@@ -101,15 +101,14 @@ public class PropSyncer
     public unsafe void sync()
     {
         List<LiveKey> toRemove = default;
-        foreach ((LiveKey liveKv, PropBehaviour liveValue) in liveObjects)
+        foreach ((LiveKey liveKey, PropBehaviour liveObject) in liveObjects)
         {
-            if (!isStillAlive(liveKv, liveValue))
+            if (!isStillAlive(liveKey, liveObject))
             {
-                PropBehaviour liveObject = liveValue;
                 objectPools[liveObject.PropPrototypeId].destroy(liveObject);
 
                 toRemove ??= new List<LiveKey>();
-                toRemove.Add(liveKv);
+                toRemove.Add(liveKey);
             }
         }
 
