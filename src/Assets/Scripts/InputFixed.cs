@@ -37,10 +37,9 @@ public static class InputFixed
         return current[(int)key] && !previous[(int)key];
     }
 
-    // @NOTE: 323 corresponds go mouse_0. If Unity ever changes this, I need to change it here.
     public static bool GetMouseButtonDown(int button)
     {
         SUtil.ReleaseAssert(button <= 6, "This function assumes only 6 mouse buttons");
-        return GetKeyDown((KeyCode)323 + button);
+        return GetKeyDown(KeyCode.Mouse0 + button);
     }
 }

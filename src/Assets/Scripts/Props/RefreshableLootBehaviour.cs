@@ -99,7 +99,7 @@ public class RefreshableLootBehavior : PropBehaviour, TooltipProvider,IDisintegr
             return;
         }
 
-        string timeStatus = "Respawns in " + Utils.formatSecondsAsTime((ulong)((60*50L) * prop->data.refreshable.amountPerPull) / 60);
+        string timeStatus = "Respawns in " + Utils.formatSecondsAsTime(PropLogic.ticksPerRefreshPerAmount * (ulong)prop->data.refreshable.amountPerPull / 60);
 
         if(prop->data.refreshable.nextRefreshTick < UInt64.MaxValue)
         {

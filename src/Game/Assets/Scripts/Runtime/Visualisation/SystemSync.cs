@@ -5,7 +5,7 @@ using UnityEngine;
 public class SystemSync
 {
     // The layer that PipeInteraction's path check looks through.
-    const int pipeLayer = 11;
+    public const int pipeLayer = 11;
     public PropSyncer propSyncer;
     Dictionary<(ConnectionPointHandle, ConnectionPointHandle), PipeBody> pipes = new Dictionary<(ConnectionPointHandle, ConnectionPointHandle), PipeBody>();
 

@@ -124,7 +124,7 @@ public partial class PipeInteraction : InteractionMode
         // General direction
         Vector3 direction = (end - startIn).normalized;
 
-        foreach (var hit in Physics.SphereCastAll(start, pipeRadius, direction, distance, ~(1 << 11))) {
+        foreach (var hit in Physics.SphereCastAll(start, pipeRadius, direction, distance, ~(1 << SystemSync.pipeLayer))) {
             if (
                 hit.transform.parent != temporaryPipeBody.transform &&
                 !froms.Contains(hit.transform) &&
