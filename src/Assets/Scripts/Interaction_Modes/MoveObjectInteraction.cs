@@ -79,7 +79,7 @@ public class MoveObjectInteraction : InteractionMode
                 World world = SystemHolder.instance.world;
 
                 PropHandle propHandle = movable.GetHandle();
-                PropPrototypeId propPrototype = (*world.get(propHandle)).prototypeId;
+                PropPrototypeId propPrototype = world.get(propHandle)->prototypeId;
 
                 ChangeLeftClickPrompt($"Move ({propPrototype})");
 

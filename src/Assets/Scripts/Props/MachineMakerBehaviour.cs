@@ -32,8 +32,7 @@ public class MachineMakerBehaviour : PropBehaviour, IAmMovable, TooltipProvider
     public override TooltipElement createTooltip()
     {
         TooltipElement tooltip = base.createTooltip();
-        StatusElement eff;
-        tooltip.Add(eff = new StatusElement() { name = "charge", title="Status:"});
+        tooltip.Add(new StatusElement() { name = "charge", title="Status:"});
         return tooltip;
     }
 

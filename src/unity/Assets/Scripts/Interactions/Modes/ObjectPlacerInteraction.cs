@@ -61,7 +61,6 @@ public class ObjectPlacerInteraction : InteractionMode
 
         prefabBar.Add(leftPrompt);
 
-        int i = 0;
         foreach (PropPrototypeId propProto in buildingOptions)
         {
             VisualElement squareIcon = new VisualElement()
@@ -71,7 +70,6 @@ public class ObjectPlacerInteraction : InteractionMode
             squareIcon.AddToClassList("square-icon");
             squareIcon.style.backgroundImage = new StyleBackground(Resources.Load<Sprite>("Sprites/icon-" + propProto.ToString().ToLower()));
             prefabBar.AddSelectableElementToArray(squareIcon);
-            i++;
         }
 
         prefabBar.Add(rightPrompt);
@@ -104,8 +102,7 @@ public class ObjectPlacerInteraction : InteractionMode
     }
 
     void SpawnHologram() {
-        var newHologram = UnityEngine.Object.Instantiate(hologramPrefab);
-        hologram = newHologram;
+        hologram = UnityEngine.Object.Instantiate(hologramPrefab);
     }
 
     protected virtual void ChangeSelection(int step)

@@ -11,7 +11,7 @@ public class PlatformBehaviour : PropBehaviour {
 
 	public void Update() {
 		ulong tickDivisor = 12ul;
-		if ((ulong)(long)base.gameObject.GetInstanceID() % tickDivisor == SystemHolder.instance.world.data.currentTick % tickDivisor) {
+		if ((ulong)gameObject.GetInstanceID() % tickDivisor == SystemHolder.instance.world.data.currentTick % tickDivisor) {
 			UpdateVisuals();
 		}
 	}
@@ -25,20 +25,20 @@ public class PlatformBehaviour : PropBehaviour {
 		Prop* platform = tryGetPlatform(propHandle);
 		PlatformBehaviour nextBehaviour = SystemHolder.instance.syncer.propSyncer.tryGet(platform->data.platform.next) as PlatformBehaviour;
 		PlatformBehaviour previousBehaviour = SystemHolder.instance.syncer.propSyncer.tryGet(platform->data.platform.previous) as PlatformBehaviour;
-		if ((Object)nextBehaviour != (Object)null) {
+		if (nextBehaviour != null) {
 			nextBehaviour.UpdateVisuals();
 		}
-		if ((Object)previousBehaviour != (Object)null) {
+		if (previousBehaviour != null) {
 			previousBehaviour.UpdateVisuals();
 		}
 	}
 
 	private unsafe void UpdateVisuals() {
 		Prop* getLowerPlatform(Prop* first, Prop* second) {
-			if ((ulong)first == 0L) {
+			if (first == null) {
 				return second;
 			}
-			if ((ulong)second == 0L) {
+			if (second == null) {
 				return first;
 			}
 			if (first->position.y < second->position.y) {
@@ -46,36 +46,35 @@ public class PlatformBehaviour : PropBehaviour {
 			}
 			return second;
 		}
-		Prop* platform = null;
+		Prop* platform = tryGetPlatform(propHandle);
 		Prop* next = null;
 		Prop* previous = null;
 		Prop* afterNext = null;
-		platform = tryGetPlatform(propHandle);
-		if ((ulong)platform != 0L) {
+		if (platform != null) {
 			previous = tryGetPlatform(platform->data.platform.previous);
 			next = tryGetPlatform(platform->data.platform.next);
-			if ((ulong)next != 0L) {
+			if (next != null) {
 				afterNext = tryGetPlatform(next->data.platform.next);
 			}
 		}
-		if ((ulong)platform == 0L || (ulong)next == 0L) {
+		if (platform == null || next == null) {
 			strip.SetActive(false);
 		}
-		if ((ulong)platform == 0L || ((ulong)next == 0L && (ulong)previous == 0L)) {
+		if (platform == null || (next == null && previous == null)) {
 			return;
 		}
 		Prop* lowerNeighbour = getLowerPlatform(next, previous);
-		SUtil.ReleaseAssert((ulong)lowerNeighbour != 0L, "");
-		if ((ulong)next != 0L) {
+		SUtil.ReleaseAssert(lowerNeighbour != null, "");
+		if (next != null) {
 			Prop* lowerPlatform = getLowerPlatform(platform, afterNext);
-			Vector3 stripEnd = (Vector3)next->position;
-			Vector3 stripStart = (Vector3)platform->position;
+			Vector3 stripEnd = next->position;
+			Vector3 stripStart = platform->position;
 			float endInset = 0.5f;
 			float startInset = 0.5f;
-			Vector3 towardPlatform = (Vector3)((Vector3)platform->position - stripEnd);
+			Vector3 towardPlatform = platform->position - stripEnd;
 			towardPlatform.y = 0f;
 			towardPlatform.Normalize();
-			Vector3 towardNext = (Vector3)(stripEnd - (Vector3)platform->position);
+			Vector3 towardNext = stripEnd - (Vector3)platform->position;
 			towardNext.y = 0f;
 			towardNext.Normalize();
 			if (lowerPlatform == platform) {
@@ -91,7 +90,7 @@ public class PlatformBehaviour : PropBehaviour {
 			strip.transform.LookAt(stripEnd);
 			strip.transform.localScale = new Vector3(1f, 1f, Vector3.Distance(stripStart, stripEnd));
 		}
-		Quaternion quaternion = Quaternion.LookRotation((Vector3)(lowerNeighbour->position - platform->position));
+		Quaternion quaternion = Quaternion.LookRotation(lowerNeighbour->position - platform->position);
 		Vector3 eulerAngles = landing.transform.eulerAngles;
 		eulerAngles.y = quaternion.eulerAngles.y;
 		landing.transform.eulerAngles = eulerAngles;

@@ -18,7 +18,7 @@ public class PlatformInteraction : InteractionMode {
 
 	private const float maxSegmentLength = 15f;
 
-	private float _currentInteractionRange = 30f;
+	private float _currentInteractionRange = maxInteractionRange;
 
 	private PlatformHologram platformHologramStart;
 
@@ -72,7 +72,7 @@ public class PlatformInteraction : InteractionMode {
 
 	private unsafe void updateToolLabels(Prop* targetPlatform, bool targetPlatformIsInvalidConnectionTarget, Utils.PlacementInfo attachSurfaceAtCursor, bool segmentTooLong, bool tryingToPlaceSecondFloatingPlatform) {
 		if (startPosition.isInvalid()) {
-			if ((ulong)targetPlatform != 0L) {
+			if (targetPlatform != null) {
 				if (targetPlatformIsInvalidConnectionTarget) {
 					ChangeLeftClickPrompt(string.Empty, true);
 				} else {
@@ -93,7 +93,7 @@ public class PlatformInteraction : InteractionMode {
 			ChangeLeftClickPrompt("Segment too long", true);
 		} else if (tryingToPlaceSecondFloatingPlatform) {
 			ChangeLeftClickPrompt("Next segment must be grounded", true);
-		} else if ((ulong)targetPlatform != 0L) {
+		} else if (targetPlatform != null) {
 			if (targetPlatformIsInvalidConnectionTarget) {
 				ChangeLeftClickPrompt(string.Empty, true);
 			} else {
@@ -118,7 +118,7 @@ public class PlatformInteraction : InteractionMode {
 			platformHologramEnd.strip.transform.localScale = new Vector3(1f, 1f, Vector3.Distance(finalStart, finalEnd));
 		}
 		platformHologramStart.landing.SetActive(finalStart != Utils.INVALID_VECTOR3 && !startPosition.isPlatform);
-		platformHologramEnd.landing.SetActive(finalEnd != Utils.INVALID_VECTOR3 && (Object)targetPlatformBehaviour == (Object)null);
+		platformHologramEnd.landing.SetActive(finalEnd != Utils.INVALID_VECTOR3 && targetPlatformBehaviour == null);
 		platformHologramEnd.strip.SetActive(finalEnd != Utils.INVALID_VECTOR3);
 		platformHologramStart.setError(placementError);
 		platformHologramEnd.setError(placementError);
@@ -126,48 +126,47 @@ public class PlatformInteraction : InteractionMode {
 
 	private unsafe FinalPositions calculateFinalPositions(PlatformBehaviour targetPlatformBehaviour, Utils.PlacementInfo attachSurfaceAtCursor) {
 		World world = SystemHolder.instance.world;
-		FinalPositions result = default(FinalPositions);
+		FinalPositions result = default;
 		result.start = Utils.INVALID_VECTOR3;
 		result.end = Utils.INVALID_VECTOR3;
 		result.endIdentifier = PlatformPointNetworkIdentifier.INVALID;
 		if (startPosition.isInvalid()) {
-			if (attachSurfaceAtCursor.valid && (Object)targetPlatformBehaviour == (Object)null) {
+			if (attachSurfaceAtCursor.valid && targetPlatformBehaviour == null) {
 				result.start = calculateOffsetPosition(attachSurfaceAtCursor);
 			}
 		} else {
 			if (startPosition.isPlatform) {
 				Prop* startPlatform = startPosition.u.platform.tryGet(world);
-				result.start = ((startPlatform != null) ? ((Vector3)startPlatform->position) : Utils.INVALID_VECTOR3);
+				result.start = startPlatform != null ? (Vector3)startPlatform->position : Utils.INVALID_VECTOR3;
 			} else {
-				result.start = (Vector3)startPosition.u.position;
+				result.start = startPosition.u.position;
 			}
 			if (result.start != Utils.INVALID_VECTOR3) {
-				if ((Object)targetPlatformBehaviour != (Object)null) {
+				if (targetPlatformBehaviour != null) {
 					Prop* targetProp = targetPlatformBehaviour.tryGetProp();
 					if (targetProp != null) {
 						result.endIdentifier = new PlatformPointNetworkIdentifier(targetProp);
-						Vector3 targetPosition = (Vector3)result.endIdentifier.getPosition(world);
-						if (targetPosition == Utils.INVALID_VECTOR3 || (targetPosition - result.start).sqrMagnitude > 225f) {
+						Vector3 targetPosition = result.endIdentifier.getPosition(world);
+						if (targetPosition == Utils.INVALID_VECTOR3 || (targetPosition - result.start).sqrMagnitude > maxSegmentLength * maxSegmentLength) {
 							result.endIdentifier = PlatformPointNetworkIdentifier.INVALID;
 						}
 					}
 				}
 				if (result.endIdentifier.getPosition(world) == Utils.INVALID_VECTOR3 && attachSurfaceAtCursor.valid) {
-					result.endIdentifier = new PlatformPointNetworkIdentifier((Vec3f)calculateOffsetPosition(attachSurfaceAtCursor), true);
+					result.endIdentifier = new PlatformPointNetworkIdentifier(calculateOffsetPosition(attachSurfaceAtCursor), true);
 				}
 			}
 		}
 		if (result.start != Utils.INVALID_VECTOR3 && !startPosition.isInvalid() && result.endIdentifier.getPosition(world) == Utils.INVALID_VECTOR3) {
-			result.endIdentifier = new PlatformPointNetworkIdentifier((Vec3f)(interactorTransform.position + interactorTransform.forward * currentInteractionRange), false);
+			result.endIdentifier = new PlatformPointNetworkIdentifier(interactorTransform.position + interactorTransform.forward * currentInteractionRange, false);
 		}
-		result.end = (Vector3)result.endIdentifier.getPosition(world);
+		result.end = result.endIdentifier.getPosition(world);
 		return result;
 	}
 
 	private static Vector3 calculateOffsetPosition(Utils.PlacementInfo attachSurface) {
-		float value = 0f;
 		float t = Mathf.Abs(attachSurface.normal.y);
-		value = Mathf.Lerp(1f, 0.1f, t);
+		float value = Mathf.Lerp(1f, 0.1f, t);
 		return attachSurface.position + attachSurface.normal * value;
 	}
 
@@ -178,7 +177,7 @@ public class PlatformInteraction : InteractionMode {
 		}
 		Utils.PlacementInfo attachSurfaceAtCursor = Utils.GetAttachSurfaceAtCursor(currentInteractionRange);
 		PlatformBehaviour targetPlatformBehaviour = getPlatformUnderCursor();
-		Prop* targetPlatform = ((Object)targetPlatformBehaviour != (Object)null) ? targetPlatformBehaviour.tryGetProp() : null;
+		Prop* targetPlatform = (targetPlatformBehaviour != null) ? targetPlatformBehaviour.tryGetProp() : null;
 		if (targetPlatform == null) {
 			targetPlatformBehaviour = null;
 		}
@@ -195,7 +194,7 @@ public class PlatformInteraction : InteractionMode {
 			if (InputFixed.GetMouseButtonDown(0) && targetPlatform != null && !targetPlatformIsInvalidConnectionTarget) {
 				startPosition = new PlatformPointNetworkIdentifier(targetPlatform);
 			} else if (InputFixed.GetMouseButtonDown(0) && targetPlatform == null && attachSurfaceAtCursor.valid) {
-				startPosition = new PlatformPointNetworkIdentifier((Vec3f)finalPositions.start, true);
+				startPosition = new PlatformPointNetworkIdentifier(finalPositions.start, true);
 			} else if (InputFixed.GetMouseButtonDown(1) && targetPlatform != null) {
 				SystemHolder.instance.inputActionManager.add(new RemovePlatformData { platform = new PropNetworkIdentifier(targetPlatform) });
 			}

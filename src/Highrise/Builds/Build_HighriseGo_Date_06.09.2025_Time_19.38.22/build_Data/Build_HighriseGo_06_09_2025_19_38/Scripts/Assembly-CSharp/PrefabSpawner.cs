@@ -6,13 +6,12 @@ public class PrefabSpawner : MonoBehaviour {
 	public int quantityOfEach = 20;
 
 	public void Generate() {
-		for (int i = base.transform.childCount - 1; i >= 0; i--) {
-			Object.Destroy(base.transform.GetChild(i).gameObject);
+		for (int i = transform.childCount - 1; i >= 0; i--) {
+			Object.Destroy(transform.GetChild(i).gameObject);
 		}
-		GameObject[] array = prefabs;
-		foreach (GameObject original in array) {
+		foreach (GameObject original in prefabs) {
 			for (int j = 0; j < quantityOfEach; j++) {
-				Object.Instantiate(original, base.transform, true);
+				Object.Instantiate(original, transform, true);
 			}
 		}
 	}

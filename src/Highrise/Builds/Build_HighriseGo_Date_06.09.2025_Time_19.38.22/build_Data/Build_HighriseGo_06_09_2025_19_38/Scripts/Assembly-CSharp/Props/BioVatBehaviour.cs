@@ -11,14 +11,14 @@ public class BioVatBehaviour : PropBehaviour, IAmMovable, TooltipProvider {
 
 	public override TooltipElement createTooltip() {
 		TooltipElement tooltipElement = base.createTooltip();
-		this.addActiveStatusTooltip(tooltipElement);
-		this.addFluidOnlyNeedTooltip(tooltipElement);
+		addActiveStatusTooltip(tooltipElement);
+		addFluidOnlyNeedTooltip(tooltipElement);
 		return tooltipElement;
 	}
 
 	public unsafe override void updateTooltip(TooltipElement tooltip) {
 		base.updateTooltip(tooltip);
-		this.updateFluidOnlyNeedTooltip(tooltip);
+		updateFluidOnlyNeedTooltip(tooltip);
 		World world = SystemHolder.instance.world;
 		Prop* prop = tryGetProp();
 		if (prop == null) {

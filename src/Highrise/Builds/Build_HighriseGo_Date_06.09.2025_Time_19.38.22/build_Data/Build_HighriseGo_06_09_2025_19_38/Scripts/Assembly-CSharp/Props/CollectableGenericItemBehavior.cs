@@ -13,15 +13,15 @@ public class CollectableGenericItemBehavior : CollectableItemBehavior {
 			return;
 		}
 		Prop* prop = tryGetProp();
-		if ((ulong)prop == 0L) {
+		if (prop == null) {
 			return;
 		}
 		InventoryItemPrototypeId givenItem = prop->data.collectable.givenItem;
-		for (int i = 0; i < ((Component)this).transform.childCount; i++) {
-			Transform child = ((Component)this).transform.GetChild(i);
-			if (((Object)((Component)child).gameObject).name == givenItem.ToString()) {
-				((Component)((Component)this).transform.GetChild(0)).gameObject.SetActive(false);
-				((Component)((Component)this).transform.GetChild(i)).gameObject.SetActive(true);
+		for (int i = 0; i < transform.childCount; i++) {
+			Transform child = transform.GetChild(i);
+			if (child.gameObject.name == givenItem.ToString()) {
+				transform.GetChild(0).gameObject.SetActive(false);
+				transform.GetChild(i).gameObject.SetActive(true);
 				break;
 			}
 		}

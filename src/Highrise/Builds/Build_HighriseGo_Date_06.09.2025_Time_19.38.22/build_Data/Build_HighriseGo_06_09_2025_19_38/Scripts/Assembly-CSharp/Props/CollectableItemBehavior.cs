@@ -19,11 +19,10 @@ public class CollectableItemBehavior : PropBehaviour, IInteractable, TooltipProv
 	}
 
 	public unsafe void Interact(InteractionMode interactionMode) {
-		if ((ulong)tryGetProp() != 0L) {
+		if (tryGetProp() != null) {
 			CollectCollectableData collectCollectableData = new CollectCollectableData();
 			collectCollectableData.prop = new PropNetworkIdentifier(this);
-			CollectCollectableData data = collectCollectableData;
-			SystemHolder.instance.inputActionManager.add(data);
+			SystemHolder.instance.inputActionManager.add(collectCollectableData);
 		}
 	}
 
@@ -32,13 +31,13 @@ public class CollectableItemBehavior : PropBehaviour, IInteractable, TooltipProv
 	}
 
 	public GameObject GetGameObject() {
-		return ((Component)this).gameObject;
+		return gameObject;
 	}
 
 	public unsafe override TooltipElement createTooltip() {
 		TooltipElement tooltipElement = new TooltipElement();
 		Prop* prop = tryGetProp();
-		if ((ulong)prop == 0L) {
+		if (prop == null) {
 			return tooltipElement;
 		}
 		InventoryItemPrototypes.instance.addItemTooltip(tooltipElement, prop->data.collectable.givenItem, false, false);

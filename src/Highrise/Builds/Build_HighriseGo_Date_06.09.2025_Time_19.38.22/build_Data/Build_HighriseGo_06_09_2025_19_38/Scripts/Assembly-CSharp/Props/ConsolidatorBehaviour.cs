@@ -18,11 +18,11 @@ public class ConsolidatorBehaviour : PropBehaviour, IAmMovable, TooltipProvider 
 	public unsafe override void Update() {
 		base.Update();
 		ulong tickDivisor = 12ul;
-		if ((ulong)(long)base.gameObject.GetInstanceID() % tickDivisor != SystemHolder.instance.world.data.currentTick % tickDivisor) {
+		if ((ulong)gameObject.GetInstanceID() % tickDivisor != SystemHolder.instance.world.data.currentTick % tickDivisor) {
 			return;
 		}
 		Prop* prop = SystemHolder.instance.world.tryGet(propHandle, PropPrototypeId.Consolidator);
-		if ((ulong)prop == 0L) {
+		if (prop == null) {
 			return;
 		}
 		int satisfiedCount = 0;
@@ -80,8 +80,8 @@ public class ConsolidatorBehaviour : PropBehaviour, IAmMovable, TooltipProvider 
 		if (satisfiedCount > 0) {
 			int missing = prop->data.itemMaker.maxStored - prop->data.itemMaker.storedCount;
 			int cycles = Math.Max(1, (missing + satisfiedCount - 1) / satisfiedCount);
-			ulong ticksToNextCycle = 3000 - world.data.currentTick % 3000;
-			ulong ticksUntilFull = 3000 * (ulong)(cycles - 1) + ticksToNextCycle;
+			ulong ticksToNextCycle = PropLogic.ticksPerConsolidation - world.data.currentTick % PropLogic.ticksPerConsolidation;
+			ulong ticksUntilFull = PropLogic.ticksPerConsolidation * (ulong)(cycles - 1) + ticksToNextCycle;
 			text = ((prop->data.itemMaker.storedCount == prop->data.itemMaker.maxStored) ? "Output Full" : ("Time until full: " + Utils.formatSecondsAsTime(ticksUntilFull / 60)));
 		}
 		tooltip.Q<Label>("full").text = text;

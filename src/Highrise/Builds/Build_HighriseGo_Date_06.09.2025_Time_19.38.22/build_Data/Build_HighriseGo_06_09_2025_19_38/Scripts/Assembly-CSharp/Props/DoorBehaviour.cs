@@ -15,14 +15,14 @@ public abstract class DoorBehaviour : PropBehaviour {
 
 	public unsafe override void resetVisualisation() {
 		base.resetVisualisation();
-		if ((ulong)SystemHolder.instance.world.tryGet(propHandle, this.PropPrototypeId) != 0L) {
+		if (SystemHolder.instance.world.tryGet(propHandle, PropPrototypeId) != null) {
 			lastOpen = ShouldBeOpen();
 			doorAnimIndicator.Init(lastOpen);
 		}
 	}
 
 	public unsafe override void Update() {
-		if ((ulong)SystemHolder.instance.world.tryGet(propHandle, this.PropPrototypeId) == 0L) {
+		if (SystemHolder.instance.world.tryGet(propHandle, PropPrototypeId) == null) {
 			return;
 		}
 		bool shouldBeOpen = ShouldBeOpen();
@@ -33,8 +33,8 @@ public abstract class DoorBehaviour : PropBehaviour {
 	}
 
 	private unsafe bool ShouldBeOpen() {
-		Prop* prop = SystemHolder.instance.world.tryGet(propHandle, this.PropPrototypeId);
-		if ((ulong)prop == 0L) {
+		Prop* prop = SystemHolder.instance.world.tryGet(propHandle, PropPrototypeId);
+		if (prop == null) {
 			return false;
 		}
 		bool fluidSatisfied = false;
